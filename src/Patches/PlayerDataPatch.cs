@@ -137,12 +137,12 @@ namespace XLMod.Patches
         public static class AutoCatchBothPatch
         {
             /// <summary>
-            /// Auto-catch of both feet runs only in Controller catch mode. In every other mode,
+            /// Auto-catch of both feet runs only in Auto catch mode. In every other mode,
             /// catching is left to the per-foot release checks.
             /// </summary>
             static bool Prefix()
             {
-                if (Main.Settings.CatchSettings.CatchModeEnum != CatchMode.Controller)
+                if (Main.Settings.CatchSettings.CatchModeEnum != CatchMode.Auto)
                 {
                     return false;
                 }
