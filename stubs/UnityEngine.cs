@@ -420,6 +420,7 @@ namespace UnityEngine
         public static List<string> Drawn = new List<string>();
         static readonly Dictionary<string, string> queued = new Dictionary<string, string>();
         static Dictionary<string, string> pending = new Dictionary<string, string>();
+        static readonly Dictionary<string, int> seen = new Dictionary<string, int>();
 
         public static void Click(string label) => queued[label] = null;
         public static void Set(string label, string value) => queued[label] = value;
@@ -430,14 +431,23 @@ namespace UnityEngine
             queued.Clear();
         }
 
-        internal static void EndFrame() => pending.Clear();
+        internal static void EndFrame()
+        {
+            pending.Clear();
+            seen.Clear();
+        }
 
         public static string Plain(string text) => text.Replace("<b>", "").Replace("</b>", "");
 
-        /// <summary>Takes what the host queued for this label, if anything, and sets changed.</summary>
+        /// <summary>
+        /// Takes what the host queued for this label, if anything, and sets changed. The second
+        /// control of a frame with the same label is "LABEL#2", and so on.
+        /// </summary>
         public static bool Take(string label, out string value)
         {
-            if (!pending.Remove(Plain(label), out value)) return false;
+            string plain = Plain(label);
+            int n = seen[plain] = seen.GetValueOrDefault(plain) + 1;
+            if (!pending.Remove($"{plain}#{n}", out value) && !(n == 1 && pending.Remove(plain, out value))) return false;
             changed = true;
             return true;
         }
