@@ -344,7 +344,8 @@ namespace SkaterXL.Gameplay
         public void AddSkaterTurnTorque(float p_value) => skater.skaterRigidbody.AddTorque(skater.skaterRigidbody.up * p_value, ForceMode.VelocityChange);
         public void AdvanceBufferedRotation() { }
         public void AutoCatchBoth() => CatchBoth();
-        public void CastTrajectoryNew(Vector3 p_vel, bool isUpdate) { }
+        public void CastTrajectoryNew(Vector3 p_vel, bool isUpdate) => Trajectory.CastTrajectorySpreadTest(skater.skaterRigidbody.position, skater.skaterRigidbody.rotation,
+            board.boardRigidbody.position, board.boardRigidbody.rotation, p_vel, ref air.TrajectoryCasts, out air.TrajectoryGroundPoint, out air.TrajectoryGroundNormal, out _, out _, out air.TrajectoryDuration, settings.trajectory);
         public void CheckForLeftCatchRelease(bool input, bool allowDarkCatch, bool allowPrimoCatch) { }
         public void CheckForRightCatchRelease(bool input, bool allowDarkCatch, bool allowPrimoCatch) { }
         public bool CheckForManualEnter() => false;

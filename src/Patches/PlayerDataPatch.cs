@@ -560,11 +560,11 @@ namespace XLMod.Patches
             {
                 float num = 15f;
                 float num4 = 0;
-                // During Pop the lower and upper clamp bounds are the same setting, so the ratio
-                // is fixed to PopKickLeft. Outside Pop the ratio is limited to ±0.7.
+                // During Pop the ratio is limited to PopKickLeft..PopKickRight. Outside Pop it is
+                // limited to ±0.7.
                 if (__instance.currentState == PlayerStateEnum.Pop)
                 {
-                    num4 = Mathf.Clamp(Mathf.Abs(__instance.air.PopVel) / num, Main.Settings.FlipSettings.PopKickLeft, Main.Settings.FlipSettings.PopKickLeft);
+                    num4 = Mathf.Clamp(Mathf.Abs(__instance.air.PopVel) / num, Main.Settings.FlipSettings.PopKickLeft, Main.Settings.FlipSettings.PopKickRight);
                 }
                 else
                 {

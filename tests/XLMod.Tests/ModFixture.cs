@@ -36,6 +36,23 @@ namespace XLMod.Tests
         }
 
         public static PlayerData Player => PlayerController.Main.gameplay.playerData;
+
+        /// <summary>Default settings and a new player riding in a new level.</summary>
+        public static PlayerData NewPlayer()
+        {
+            Main.Settings = new Settings();
+            Time.deltaTime = 1f / 60f;
+            PlayerController.Main.gameplay = new GameplayController();
+            Machine.StartSM();
+            return Player;
+        }
+
+        /// <summary>Enters the state, as the state machine does, and gives it.</summary>
+        public static T Enter<T>(T state) where T : GameplayState_OnBoard
+        {
+            Machine.SetState(state);
+            return state;
+        }
         public static GameplayStateMachine Machine => PlayerController.Main.gameplay.stateMachine;
 
         /// <summary>Runs one engine frame, with these keys down, and gives what it drew.</summary>
