@@ -364,7 +364,12 @@ namespace SkaterXL.Gameplay
         public void SetRightFootCatchPosition() { }
         public void StopFlip(bool allowDarkCatch, bool allowPrimoCatch) { }
         public void Update() { }
-        public void UpdateGrab() { }
+        public void UpdateGrab()
+        {
+            Rewired.Player input = PlayerController.Main.gameplay.inputController.rewiredPlayer;
+            if (input.GetButton("LB")) StartGrab(GrabHand.Left);
+            if (input.GetButton("RB")) StartGrab(GrabHand.Right);
+        }
 
         // The rest of the player's steps that the mod calls.
         public void CatchLeft(bool allowDarkCatch, bool allowPrimoCatch) => skater.LeftFootOnBoard = true;
