@@ -244,8 +244,7 @@ namespace SkaterXL.Gameplay
     }
     public class RagdollData
     {
-        public float Immunity;
-        public void BoostImmunity(float time) => Immunity = time;
+        public void BoostImmunity(float time) { }
         public void SetArmWeights(float a, float b, float c) { }
     }
     public class SoundData

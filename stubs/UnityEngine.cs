@@ -244,7 +244,6 @@ namespace UnityEngine
 
     public class Component : Object
     {
-        public GameObject gameObject;
     }
 
     public class Behaviour : Component { }
@@ -269,13 +268,11 @@ namespace UnityEngine
 
     public class GameObject : Object
     {
-        internal readonly List<Component> components = new List<Component>();
         public GameObject(string name) { this.name = name; }
 
         public T AddComponent<T>() where T : Component, new()
         {
-            T component = new T { gameObject = this, name = name };
-            components.Add(component);
+            T component = new T { name = name };
             if (component is MonoBehaviour behaviour)
             {
                 EngineLoop.Behaviours.Add(behaviour);
@@ -362,7 +359,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point;
-        public float distance;
     }
 
     /// <summary>The world is a flat ground at y = 0.</summary>
@@ -377,7 +373,7 @@ namespace UnityEngine
             if (dir.y >= 0f || origin.y < 0f) return false;
             float distance = origin.y / -dir.y;
             if (distance > maxDistance) return false;
-            hitInfo = new RaycastHit { point = origin + dir * distance, distance = distance };
+            hitInfo = new RaycastHit { point = origin + dir * distance };
             return true;
         }
     }

@@ -51,17 +51,9 @@ namespace UnityModManagerNet
             {
                 string path = GetPath(modEntry);
                 if (!File.Exists(path)) return new T();
-                try
+                using (FileStream stream = File.OpenRead(path))
                 {
-                    using (FileStream stream = File.OpenRead(path))
-                    {
-                        return (T)new XmlSerializer(typeof(T)).Deserialize(stream);
-                    }
-                }
-                catch (InvalidOperationException e)
-                {
-                    modEntry.Logger.Log($"Can't read {path}: {e.Message}");
-                    return new T();
+                    return (T)new XmlSerializer(typeof(T)).Deserialize(stream);
                 }
             }
         }
