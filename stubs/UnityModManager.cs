@@ -42,7 +42,7 @@ namespace UnityModManagerNet
             {
                 using (StreamWriter writer = new StreamWriter(GetPath(modEntry)))
                 {
-                    new XmlSerializer(typeof(T)).Serialize(writer, data);
+                    new XmlSerializer(data.GetType()).Serialize(writer, data);
                 }
             }
 
