@@ -311,7 +311,7 @@ namespace UnityEngine
                     GUI.changed = false;
                     behaviour.Send("OnGUI");
                 }
-                GUI.EndFrame();
+                GUI.EndPass();
             }
             Input.KeysDown.Clear();
             Time.time += Time.deltaTime;
@@ -427,7 +427,7 @@ namespace UnityEngine
             queued.Clear();
         }
 
-        internal static void EndFrame()
+        internal static void EndPass()
         {
             pending.Clear();
             seen.Clear();

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using SkaterXL.Gameplay;
 using UnityEngine;
 using UnityModManagerNet;
@@ -58,7 +57,7 @@ namespace XLMod.Tests
         /// <summary>Runs one engine frame, with these keys down, and gives what it drew.</summary>
         public static string[] Frame(params KeyCode[] keys)
         {
-            keys.ToList().ForEach(key => Input.KeysDown.Add(key));
+            Input.KeysDown.UnionWith(keys);
             EngineLoop.RunFrame();
             return GUI.Drawn.ToArray();
         }
