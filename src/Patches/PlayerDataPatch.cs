@@ -739,11 +739,11 @@ namespace XLMod.Patches
         {
             static bool Prefix(PlayerData __instance, ref Vector3 p_popForce, ref Vector3 __result)
             {
-                // With auto banklean off, only the trajectory is recast from a zero velocity, and
-                // no landing correction force is added.
+                // With auto banklean off, only the trajectory is recast from the skater's velocity
+                // plus the pop, and no landing correction force is added.
                 if(!Main.Settings.GeneralSettings.AutoBanklean)
                 {
-                    __instance.CastTrajectoryNew(Vector3.zero, false);
+                    __instance.CastTrajectoryNew(__instance.skater.skaterRigidbody.velocity + p_popForce, false);
                     __result = Vector3.zero;
                     return false;
                 }

@@ -41,7 +41,8 @@ namespace XLMod.Tests
             player.LandingCorrection = new Vector3(1, 0, 0);
             player.skater.skaterRigidbody.position = new Vector3(0, 2f, 0);
             Assert.Equal(Vector3.zero, player.PredictLanding(new Vector3(0, 3, 0)));
-            Assert.Equal(System.MathF.Sqrt(4f / 15f), player.air.TrajectoryDuration, 4);
+            // Up at 3 from y = 2 under gravity 15: (3 + sqrt(9 + 60)) / 15.
+            Assert.Equal((3f + System.MathF.Sqrt(69f)) / 15f, player.air.TrajectoryDuration, 4);
 
             Main.Settings.GeneralSettings.AutoRespawn = false;
             ModFixture.Enter(new GameplayState_Riding()).ForceBail();

@@ -165,5 +165,16 @@ namespace XLMod.Tests
             ModFixture.Enter(new GameplayState_Bailed());
             Assert.Equal(2.5f, player.settings.autoRespawnDelay);
         }
+
+        [Fact]
+        public void AutoBankleanOffRecastsFromTheSkatersVelocityPlusThePop()
+        {
+            Main.Settings.GeneralSettings.AutoBanklean = false;
+            Physics.gravity = new Vector3(0, -10f, 0);
+            player.skater.skaterRigidbody.velocity = new Vector3(4f, 1f, 0f);
+            player.PredictLanding(new Vector3(0, 3f, 0));
+            // From the ground, rising at 1 + 3 under gravity 10.
+            Assert.Equal(0.8f, player.air.TrajectoryDuration, 4);
+        }
     }
 }
