@@ -391,6 +391,8 @@ namespace XLMod.Controller
         {
             BSShuv = false;
             FSShuv = false;
+            LeftStickCentered = false;
+            RightStickCentered = false;
             // Restores 7, Unity's default maximum angular velocity.
             PlayerController.Main.gameplay.skaterController.skaterRigidbody.maxAngularVelocity = 7;
         }

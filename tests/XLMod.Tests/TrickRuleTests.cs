@@ -44,6 +44,26 @@ namespace XLMod.Tests
         }
 
         [Fact]
+        public void FlickCatchAsksForACentredStickInEachAir()
+        {
+            Main.Settings.CatchSettings.CatchModeEnum = CatchMode.Flick;
+            GameplayState_Released released = ModFixture.Enter(new GameplayState_Released());
+            player.ReleaseLeft();
+            player.controllerInput.LeftStick.FlipStickCentered = true;
+            player.controllerInput.LeftStick.ForwardDir = 0.9f;
+            released.LateUpdate();
+            Assert.True(player.skater.LeftFootOnBoard);
+
+            // Landed, then a second air with the stick still held and never centred.
+            player.controllerInput.LeftStick.FlipStickCentered = false;
+            ModFixture.Enter(new GameplayState_Riding());
+            released = ModFixture.Enter(new GameplayState_Released());
+            player.ReleaseLeft();
+            released.LateUpdate();
+            Assert.False(player.skater.LeftFootOnBoard);
+        }
+
+        [Fact]
         public void AFootIsReleasedOnlyAfterTheCooldownWithBothFeetOrAGrab()
         {
             player.air.releaseCooldown.Restart(1f);
