@@ -330,6 +330,7 @@ namespace SkaterXL.Gameplay
         // What the game's world would answer; the host part sets these.
         public bool GroundIsWallridable, VertTransition;
         public Vector3 LandingCorrection, PredictedGroundNormal = Vector3.up;
+        public float StickWindUp, PrevStickWindUp;
 
         public PlayerStateEnum currentState { get => general.CurrentState; set => general.CurrentState = value; }
         public float timeInState => general.timeInState;
@@ -403,8 +404,8 @@ namespace SkaterXL.Gameplay
         public bool CheckForPopBothSticks(float threshold, bool leftSetup, bool rightSetup) => (leftSetup || rightSetup) && CheckForPop(threshold);
         public void SetPopValues(bool popped, float shuvMult, float doubleShuvMult, bool isRightStickPopFoot, bool flip, bool wasGrinding) => controllerInput.IsRightStickPopFoot = isRightStickPopFoot;
         public void OnExtendAnimEnter(bool value) { }
-        public float GetWindUp() => 0f;
-        public float GetPrevWindUp() => 0f;
+        public float GetWindUp() => StickWindUp;
+        public float GetPrevWindUp() => PrevStickWindUp;
         public void LerpKneeIkWeight() { }
         public void SetInAirTurnAnim(float value) => animation.InAirTurn = value;
         public void FixedUpdate()

@@ -65,6 +65,24 @@ namespace XLMod.Tests
             Assert.Equal(0f, player.turn.Multiplier);
         }
 
+        [Fact]
+        public void AWindUpHeldPastItsTimerWindsTheAnimationUpIntoANovert()
+        {
+            GameplayState_Setup setup = ModFixture.Enter(new GameplayState_Setup());
+            player.controllerInput.FlipStick.SetupDir = -0.5f;
+            player.StickWindUp = 0.5f;
+            player.deltaTime = 0.04f;
+            for (int i = 0; i < 4; i++) setup.OnFlipStickUpdate();
+            Assert.Equal(0f, player.animation.WindUp);
+            setup.OnFlipStickUpdate();
+            setup.OnFlipStickUpdate();
+            // Wound up at 0.5 / 0.04 a second, past 10: the foley sound plays.
+            Assert.True(player.sound.foleyCooldown.Active);
+            Assert.True(player.animation.WindUp > 0.1f);
+            setup.BeginPop();
+            Assert.Equal(TurningMode.Novert, player.turn.Mode);
+        }
+
         [Theory]
         [InlineData(DecoupledMode.Off, 0f, 1.9099f)]
         [InlineData(DecoupledMode.Simple, 0f, 1.9099f)]
