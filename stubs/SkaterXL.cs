@@ -563,7 +563,15 @@ namespace SkaterXL.Gameplay
 
         public void SetupDefinition(ref PlayerStateType stateType, ref List<Type> children) { }
 
-        public void SetState(PlayerData player) { }
+        /// <summary>
+        /// The game's own switch over the player's state. It has no Primo state and restarts riding
+        /// in its place; the states it knows are left as they are.
+        /// </summary>
+        public void SetState(PlayerData player)
+        {
+            playerData = player;
+            if (player.currentState == PlayerStateEnum.Primo) StartSM();
+        }
 
         public void SetState(GameplayState_OnBoard state)
         {

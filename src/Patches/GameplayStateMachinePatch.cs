@@ -17,69 +17,69 @@ namespace XLMod.Patches
             private static bool Prefix(GameplayStateMachine __instance, ref PlayerData player)
             {
                 __instance.playerData = player;
-                // Every known state still returns true, so the game's own SetState runs after the
-                // one set here.
+                // Every state is set here, so the game's own SetState, which has no Primo state,
+                // never runs.
                 switch (player.currentState)
                 {
                     case PlayerStateEnum.Riding:
                         __instance.SetState(new GameplayState_Riding());
-                        return true;
+                        return false;
                     case PlayerStateEnum.WallRiding:
                         __instance.SetState(new GameplayState_WallRiding());
-                        return true;
+                        return false;
                     case PlayerStateEnum.Setup:
                         __instance.SetState(new GameplayState_Setup());
-                        return true;
+                        return false;
                     case PlayerStateEnum.BeginPop:
                         __instance.SetState(new GameplayState_BeginPop());
-                        return true;
+                        return false;
                     case PlayerStateEnum.Pop:
                         __instance.SetState(new GameplayState_Pop());
-                        return true;
+                        return false;
                     case PlayerStateEnum.InAir:
                         __instance.SetState(new GameplayState_InAir());
-                        return true;
+                        return false;
                     case PlayerStateEnum.Released:
                         __instance.SetState(new GameplayState_Released());
-                        return true;
+                        return false;
                     case PlayerStateEnum.Impact:
                         __instance.SetState(new GameplayState_Impact());
-                        return true;
+                        return false;
                     case PlayerStateEnum.Slide:
                         __instance.SetState(new GameplayState_Powerslide());
-                        return true;
+                        return false;
                     case PlayerStateEnum.Manual:
                         __instance.SetState(new GameplayState_Manualling());
-                        return true;
+                        return false;
                     case PlayerStateEnum.Grind:
                         __instance.SetState(new GameplayState_Grinding());
-                        return true;
+                        return false;
                     case PlayerStateEnum.EnterCoping:
                         __instance.SetState(new GameplayState_EnterCoping());
-                        return true;
+                        return false;
                     case PlayerStateEnum.ExitCoping:
                         // ExitCoping reuses the state object stored on the player instead of
                         // creating a new one.
                         __instance.SetState(player.ExitCopingState);
-                        return true;
+                        return false;
                     case PlayerStateEnum.Grab:
                         __instance.SetState(new GameplayState_Grabs());
-                        return true;
+                        return false;
                     case PlayerStateEnum.Bail:
                         __instance.SetState(new GameplayState_Bailed());
-                        return true;
+                        return false;
                     case PlayerStateEnum.Pushing:
                         __instance.SetState(new GameplayState_Pushing());
-                        return true;
+                        return false;
                     case PlayerStateEnum.Braking:
                         __instance.SetState(new GameplayState_Braking());
-                        return true;
+                        return false;
                     case PlayerStateEnum.Primo:
                         __instance.SetState(new GameplayState_Primoslide());
-                        return true;
+                        return false;
                     case PlayerStateEnum.TutorialMode:
                         __instance.SetState(new GameplayState_Tutorial());
-                        return true;
+                        return false;
                     default:
                         // An unknown state resets to Riding, with no previous state, restarts the
                         // machine and skips the original method.
