@@ -115,6 +115,7 @@ namespace XLMod.Patches
                     {
                         TransitionToImpact(__instance);
                         __result = true;
+                        return false;
                     }
 
                     // After the scoop window, a flip, release or non-flat catch moves to Released
@@ -126,6 +127,7 @@ namespace XLMod.Patches
                         __instance.player.ik.FeetLerpTarget = 1f;
                         __instance.DoTransition(new GameplayState_Released());
                         __result = true;
+                        return false;
                     }
 
                     // A late pop after 0.02 s with no flip yet re-applies pop values. Toe velocity

@@ -93,6 +93,9 @@ namespace XLMod.Tests
             pop.Update();
             pop.Update();
             Assert.Equal(0.3f, GameplayState_PopPatch.PopImpact.PopImpactTimer, 4);
+            // Landing straight from the pop ends the check, though a release is also due.
+            player.animation.Released = true;
+            player.air.ScoopFlipInputWindowDone = true;
             Assert.True(pop.CheckForStateTransitionFixed());
             Assert.Equal(PlayerStateEnum.Impact, player.currentState);
 
