@@ -235,7 +235,7 @@ namespace XLMod.Controller
             {
                 float d = PlayerController.Main.gameplay.boardController.primoRayCast2.position.x - b.point.x;
 
-                if (d < 0.03f || d > -0.03f)
+                if (d < 0.03f && d > -0.03f)
                 {
                     return true;
                 }
@@ -249,7 +249,7 @@ namespace XLMod.Controller
             {
                 float d = PlayerController.Main.gameplay.boardController.primoRayCast1.position.x - b.point.x;
 
-                if (d < 0.03f || d > -0.03f)
+                if (d < 0.03f && d > -0.03f)
                 {
                     return true;
                 }

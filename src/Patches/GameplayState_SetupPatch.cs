@@ -165,10 +165,7 @@ namespace XLMod.Patches
 				{
 					if (__instance.player.turn.Mode == TurningMode.None)
 					{
-						if (Main.Settings.SetupSettings.LockTurningWhileWindUp)
-						{
-							__instance.player.turn.Multiplier = 0.5f;
-						}
+						__instance.player.turn.Multiplier = 0.5f;
 						__instance.player.turn.Mode = TurningMode.RegularVert;
 					}
 					num = -Mathf.Clamp01(1.1f * Mathf.Abs(__instance.player.controllerInput.FlipStick.SetupDir));
@@ -178,10 +175,7 @@ namespace XLMod.Patches
 				{
 					if (__instance.player.turn.Mode == TurningMode.None)
 					{
-						if (Main.Settings.SetupSettings.LockTurningWhileWindUp)
-						{
-							__instance.player.turn.Multiplier = 0.5f;
-						}
+						__instance.player.turn.Multiplier = 0.5f;
 						__instance.player.turn.Mode = TurningMode.RegularVert;
 					}
 					num = 0f;

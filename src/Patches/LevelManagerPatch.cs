@@ -18,7 +18,7 @@ namespace XLMod.Patches
 				var levelDLLPath = Path.Combine(levelPath, level.name + ".dll");
 				if (Directory.Exists(levelPath) && File.Exists(levelDLLPath))
 				{
-					var myAssembly = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(x => !x.IsDynamic && Path.GetFileName(x.Location).StartsWith(info.name));
+					var myAssembly = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(x => !x.IsDynamic && Path.GetFileName(x.Location) == info.name + ".dll");
 					if (myAssembly == default)
 					{
 						Assembly.LoadFile(levelDLLPath);

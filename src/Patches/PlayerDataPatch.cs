@@ -261,15 +261,18 @@ namespace XLMod.Patches
                         {
                             if (Main.Settings.CatchSettings.DarkCatch)
                             {
-                                // CanDarkCatch and CanPrimoCatch are static and only updated while
-                                // their setting is on. With a setting off, its flag keeps its last
-                                // value from earlier catches.
+                                // CanDarkCatch and CanPrimoCatch are static: with a setting off,
+                                // its flag is cleared, so an earlier catch does not count.
                                 if (!Main.XXLController.CheckDarkCatchUpAngle())
                                     CanDarkCatch = false;
                                 else
                                 {
                                     CanDarkCatch = true;
                                 }
+                            }
+                            else
+                            {
+                                CanDarkCatch = false;
                             }
                             if (Main.Settings.CatchSettings.PrimoCatch)
                             {
@@ -281,6 +284,10 @@ namespace XLMod.Patches
                                 {
                                     CanPrimoCatch = true;
                                 }
+                            }
+                            else
+                            {
+                                CanPrimoCatch = false;
                             }
                             // Forces a bail only when the board fails the realistic angle and
                             // neither dark nor primo applies.
@@ -392,6 +399,10 @@ namespace XLMod.Patches
                                     CanDarkCatch = true;
                                 }
                             }
+                            else
+                            {
+                                CanDarkCatch = false;
+                            }
                             if (Main.Settings.CatchSettings.PrimoCatch)
                             {
                                 if (!Main.XXLController.CheckForPrimoEnter())
@@ -402,6 +413,10 @@ namespace XLMod.Patches
                                 {
                                     CanPrimoCatch = true;
                                 }
+                            }
+                            else
+                            {
+                                CanPrimoCatch = false;
                             }
                             if (!XXLController.Instance.CheckRealisticCatchUpAngle() && !CanPrimoCatch && !CanDarkCatch)
                             {
