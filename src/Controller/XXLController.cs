@@ -231,11 +231,11 @@ namespace XLMod.Controller
         {
             // Casts at most 1 unit against the ground layers, along the negative up of
             // primoRayCast2. The left check casts along the positive up of primoRayCast1.
-            if (Physics.Raycast(PlayerController.Main.gameplay.boardController.primoRayCast2.position, -PlayerController.Main.gameplay.boardController.primoRayCast2.up, out RaycastHit b, 1.0f, LayerUtility.GroundMask))
+            if (Physics.Raycast(PlayerController.Main.gameplay.boardController.primoRayCast2.position, -PlayerController.Main.gameplay.boardController.primoRayCast2.up, out RaycastHit hit, 1.0f, LayerUtility.GroundMask))
             {
-                float d = PlayerController.Main.gameplay.boardController.primoRayCast2.position.x - b.point.x;
+                float offsetX = PlayerController.Main.gameplay.boardController.primoRayCast2.position.x - hit.point.x;
 
-                if (d < 0.03f && d > -0.03f)
+                if (offsetX < 0.03f && offsetX > -0.03f)
                 {
                     return true;
                 }
@@ -245,11 +245,11 @@ namespace XLMod.Controller
 
         public bool CanPrimoLeft()
         {
-            if (Physics.Raycast(PlayerController.Main.gameplay.boardController.primoRayCast1.position, PlayerController.Main.gameplay.boardController.primoRayCast1.up, out RaycastHit b, 1.0f, LayerUtility.GroundMask))
+            if (Physics.Raycast(PlayerController.Main.gameplay.boardController.primoRayCast1.position, PlayerController.Main.gameplay.boardController.primoRayCast1.up, out RaycastHit hit, 1.0f, LayerUtility.GroundMask))
             {
-                float d = PlayerController.Main.gameplay.boardController.primoRayCast1.position.x - b.point.x;
+                float offsetX = PlayerController.Main.gameplay.boardController.primoRayCast1.position.x - hit.point.x;
 
-                if (d < 0.03f && d > -0.03f)
+                if (offsetX < 0.03f && offsetX > -0.03f)
                 {
                     return true;
                 }
@@ -278,41 +278,38 @@ namespace XLMod.Controller
             // Offset length is 4 when the hand target is within 0.7 arm lengths of the shoulder.
             // It rises to between 15 and 10 at 1.2 arm lengths or more, lower as shoulderWeight
             // approaches 1.
-            float num = Mathf.Lerp(4f, Mathf.Lerp(15f, 10f, shoulderWeight), Mathf.InverseLerp(0.7f * player.settings.gear.armLength, 1.2f * player.settings.gear.armLength, magnitude));
-            float num2 = Vector3.SignedAngle(handTarget.up, Vector3.ProjectOnPlane(player.skater.skaterRigidbody.up, handTarget.forward), handTarget.forward);
-            Stance stance = player.stance;
+            float offsetLength = Mathf.Lerp(4f, Mathf.Lerp(15f, 10f, shoulderWeight), Mathf.InverseLerp(0.7f * player.settings.gear.armLength, 1.2f * player.settings.gear.armLength, magnitude));
+            float angle = Vector3.SignedAngle(handTarget.up, Vector3.ProjectOnPlane(player.skater.skaterRigidbody.up, handTarget.forward), handTarget.forward);
             // Tests bits of the grab type. Each set bit tilts the angle by a fixed number of
             // degrees.
-            bool flag = !(((int)player.grab.Type & 72) == 0 && ((int)player.grab.Type & 6) == 0) || ((int)player.grab.Type & 2) != 0;
-
-            if (flag)
+            if (!(((int)player.grab.Type & 72) == 0 && ((int)player.grab.Type & 6) == 0) || ((int)player.grab.Type & 2) != 0)
             {
-                num2 -= 10f;
+                angle -= 10f;
             }
 
             if (((int)player.grab.Type & 4) != 0)
             {
-                num2 -= 30f;
+                angle -= 30f;
             }
 
             if (((int)player.grab.Type & 512) != 0)
             {
-                num2 += 45f;
+                angle += 45f;
             }
 
             if (((int)player.grab.Type & 64) != 0 || ((int)player.grab.Type & 8) != 0)
             {
-                num2 -= 15f;
+                angle -= 15f;
             }
 
             if (((int)player.grab.Type & 128) != 0 || ((int)player.grab.Type & 256) != 0)
             {
-                num2 += 30f;
+                angle += 30f;
             }
 
             // The angle is negated and kept in -90..60 degrees, then rotates the offset around z.
-            num2 = Mathf.Clamp(-num2, -90f, 60f);
-            return Quaternion.Euler(0f, 0f, num2) * new Vector3(0f, num, 0f);
+            angle = Mathf.Clamp(-angle, -90f, 60f);
+            return Quaternion.Euler(0f, 0f, angle) * new Vector3(0f, offsetLength, 0f);
         }
 
         public SkaterXL.Gameplay.TransformData LeftGrabPoint
@@ -321,8 +318,7 @@ namespace XLMod.Controller
             {
                 // The grab point is defined in board space, rotated by the normalized hand IK
                 // offset, then transformed to world space.
-                SkaterXL.Gameplay.TransformData result = PlayerController.Main.gameplay.playerData.board.boardRigidbody.Transform(PlayerController.Main.gameplay.playerData.ik.HandIKOffsetRotation.normalized * PlayerController.Main.gameplay.playerData.ik.CurrentLeftGrabPoint);
-                return result;
+                return PlayerController.Main.gameplay.playerData.board.boardRigidbody.Transform(PlayerController.Main.gameplay.playerData.ik.HandIKOffsetRotation.normalized * PlayerController.Main.gameplay.playerData.ik.CurrentLeftGrabPoint);
             }
         }
 
@@ -332,8 +328,7 @@ namespace XLMod.Controller
             {
                 // The animated shoulder's local position is placed into world space through the
                 // skater rigidbody.
-                Vector3 result = PlayerController.Main.gameplay.playerData.skater.skaterRigidbody.TransformPoint(PlayerController.Main.gameplay.playerData.ik.animLeftShoulder.localPosition);
-                return result;
+                return PlayerController.Main.gameplay.playerData.skater.skaterRigidbody.TransformPoint(PlayerController.Main.gameplay.playerData.ik.animLeftShoulder.localPosition);
             }
         }
 
@@ -341,8 +336,7 @@ namespace XLMod.Controller
         {
             get
             {
-                SkaterXL.Gameplay.TransformData result = PlayerController.Main.gameplay.playerData.board.boardRigidbody.Transform(PlayerController.Main.gameplay.playerData.ik.HandIKOffsetRotation.normalized * PlayerController.Main.gameplay.playerData.ik.CurrentRightGrabPoint);
-                return result;
+                return PlayerController.Main.gameplay.playerData.board.boardRigidbody.Transform(PlayerController.Main.gameplay.playerData.ik.HandIKOffsetRotation.normalized * PlayerController.Main.gameplay.playerData.ik.CurrentRightGrabPoint);
             }
         }
 
@@ -350,8 +344,7 @@ namespace XLMod.Controller
         {
             get
             {
-                Vector3 result = PlayerController.Main.gameplay.playerData.skater.skaterRigidbody.TransformPoint(PlayerController.Main.gameplay.playerData.ik.animRightShoulder.localPosition);
-                return result;
+                return PlayerController.Main.gameplay.playerData.skater.skaterRigidbody.TransformPoint(PlayerController.Main.gameplay.playerData.ik.animRightShoulder.localPosition);
             }
         }
 
@@ -359,26 +352,26 @@ namespace XLMod.Controller
         {
             // Goofy swaps the hands, so the first vector always drives the seatbelt, nose, mute
             // and melon blends.
-            Vector2 vector = player.stance == Stance.Regular ? player.grab.LeftGrabPoint : player.grab.RightGrabPoint;
-            Vector2 vector2 = player.stance == Stance.Regular ? player.grab.RightGrabPoint : player.grab.LeftGrabPoint;
+            Vector2 frontHandPoint = player.stance == Stance.Regular ? player.grab.LeftGrabPoint : player.grab.RightGrabPoint;
+            Vector2 backHandPoint = player.stance == Stance.Regular ? player.grab.RightGrabPoint : player.grab.LeftGrabPoint;
 
-            if (((int)player.animation.GrabHand & 1) != 0)
+            if ((player.animation.GrabHand & GrabHand.Left) != 0)
             {
                 // Each blend stays 0 until its coordinate passes 0.5 and reaches 4 at 1.0.
                 // Example: y 0.75 gives 2. The side blends are reduced by |y|, so a diagonal point
                 // favours nose or tail.
-                player.animation.SeatbeltGrabTarget = Mathf.Clamp01((-vector.y - 0.5f) * 2f) * 4f;
-                player.animation.NoseGrabTarget = Mathf.Clamp01((vector.y - 0.5f) * 2f) * 4f;
-                player.animation.MuteGrabTarget = Mathf.Clamp01((vector.x - 0.5f) * 2f - Mathf.Abs(vector.y)) * 4f;
-                player.animation.MelonGrabTarget = Mathf.Clamp01((-vector.x - 0.5f) * 2f - Mathf.Abs(vector.y)) * 4f;
+                player.animation.SeatbeltGrabTarget = Mathf.Clamp01((-frontHandPoint.y - 0.5f) * 2f) * 4f;
+                player.animation.NoseGrabTarget = Mathf.Clamp01((frontHandPoint.y - 0.5f) * 2f) * 4f;
+                player.animation.MuteGrabTarget = Mathf.Clamp01((frontHandPoint.x - 0.5f) * 2f - Mathf.Abs(frontHandPoint.y)) * 4f;
+                player.animation.MelonGrabTarget = Mathf.Clamp01((-frontHandPoint.x - 0.5f) * 2f - Mathf.Abs(frontHandPoint.y)) * 4f;
             }
 
-            if (((int)player.animation.GrabHand & 2) != 0)
+            if ((player.animation.GrabHand & GrabHand.Right) != 0)
             {
-                player.animation.TailGrabTarget = Mathf.Clamp01((-vector2.y - 0.5f) * 2f) * 4f;
-                player.animation.CrailGrabTarget = Mathf.Clamp01((vector2.y - 0.5f) * 2f) * 4f;
-                player.animation.IndyGrabTarget = Mathf.Clamp01((vector2.x - 0.5f) * 2f - Mathf.Abs(vector2.y)) * 4f;
-                player.animation.RoastBeefGrabTarget = Mathf.Clamp01((-vector2.x - 0.5f) * 2f - Mathf.Abs(vector2.y)) * 4f;
+                player.animation.TailGrabTarget = Mathf.Clamp01((-backHandPoint.y - 0.5f) * 2f) * 4f;
+                player.animation.CrailGrabTarget = Mathf.Clamp01((backHandPoint.y - 0.5f) * 2f) * 4f;
+                player.animation.IndyGrabTarget = Mathf.Clamp01((backHandPoint.x - 0.5f) * 2f - Mathf.Abs(backHandPoint.y)) * 4f;
+                player.animation.RoastBeefGrabTarget = Mathf.Clamp01((-backHandPoint.x - 0.5f) * 2f - Mathf.Abs(backHandPoint.y)) * 4f;
             }
         }
 
