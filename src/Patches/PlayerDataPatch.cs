@@ -73,12 +73,12 @@ namespace XLMod.Patches
                 // In the alternative mode, deltaTime is folded into the multiplier. For example,
                 // ScoopSpeedAlt 1 at 60 fps gives about 1.67 per frame. In the other mode,
                 // ScoopSpeed is a plain per-frame factor.
-                Quaternion quaternion = Quaternion.Euler(pitch, -decoupledScoopSpeed * (Main.Settings.FlipSettings.AlternativeFlipScoopSpeedMult ? 100.0f * Main.Settings.FlipSettings.ScoopSpeedAlt * __instance.deltaTime : Main.Settings.FlipSettings.ScoopSpeed), 0f);
-                Quaternion quaternion1 = Quaternion.AngleAxis(roll, __instance.skater.skaterRigidbody.up);
+                Quaternion pitchAndYaw = Quaternion.Euler(pitch, -decoupledScoopSpeed * (Main.Settings.FlipSettings.AlternativeFlipScoopSpeedMult ? 100.0f * Main.Settings.FlipSettings.ScoopSpeedAlt * __instance.deltaTime : Main.Settings.FlipSettings.ScoopSpeed), 0f);
+                Quaternion rollRotation = Quaternion.AngleAxis(roll, __instance.skater.skaterRigidbody.up);
                 // Roll is applied on the left in world space, around the skater's up axis. Pitch
                 // and yaw are applied on the right in board-local space. Swapping the order would
                 // change which axes they turn around.
-                __instance.air.BufferedRotation = quaternion1 * __instance.air.BufferedRotation * quaternion;
+                __instance.air.BufferedRotation = rollRotation * __instance.air.BufferedRotation * pitchAndYaw;
                 // The catch target gets the same roll, so the board is caught in line with the
                 // skater after spinning.
                 __instance.BoardCatchForwardRotation *= Quaternion.AngleAxis(roll, __instance.skater.skaterRigidbody.up);
@@ -100,12 +100,12 @@ namespace XLMod.Patches
                     case Data.Enums.DecoupledMode.Off:
                         // Converts the y angular velocity from radians per second to degrees for
                         // this frame. For example, 2 rad/s at 1/60 s gives about 1.91 degrees.
-                        roll = 57.29578f * localAngularVelocity.y * player.deltaTime;
+                        roll = Mathf.Rad2Deg * localAngularVelocity.y * player.deltaTime;
                         break;
                     case Data.Enums.DecoupledMode.Simple:
                         // A scoop magnitude under 1 counts as no scoop. Once the player scoops,
                         // the board stops following the body.
-                        roll = Mathf.Abs(player.air.ScoopSpeed) < 1 ? 57.29578f * localAngularVelocity.y * player.deltaTime : 0;
+                        roll = Mathf.Abs(player.air.ScoopSpeed) < 1 ? Mathf.Rad2Deg * localAngularVelocity.y * player.deltaTime : 0;
                         break; 
                     case Data.Enums.DecoupledMode.Total:
                         roll = 0;
@@ -183,7 +183,7 @@ namespace XLMod.Patches
                     __instance.board.GroundNormal = __instance.air.TrajectoryGroundNormal;
                     __instance.board.GroundPoint = __instance.air.TrajectoryGroundPoint;
                     __instance.air.StartRotation = __instance.skater.skaterRigidbody.rotation;
-                    Vector3 forward = __instance.air.TrajectoryGroundNormal;
+                    Vector3 landingUp = __instance.air.TrajectoryGroundNormal;
                     // Wallride tilt is only considered when the landing is not grindable, so grind
                     // landings keep the pure ground normal.
                     if (!grindable)
@@ -200,21 +200,19 @@ namespace XLMod.Patches
                             // normal. This avoids twisting toward a surface facing away.
                             if (Vector3.Dot(normal, __instance.skater.skaterRigidbody.up) > Vector3.Dot(__instance.air.TrajectoryGroundNormal, __instance.skater.skaterRigidbody.up) && Vector3.Angle(normal, __instance.air.TrajectoryGroundNormal) < 90f)
                             {
-                                forward = Vector3.Slerp(forward, normal, t);
+                                landingUp = Vector3.Slerp(landingUp, normal, t);
                             }
                         }
                     }
-                    Quaternion rotation = Quaternion.FromToRotation(__instance.skater.skaterRigidbody.up, forward);
-                    float num = default;
-                    Vector3 vector = default;
-                    rotation.ToAngleAxis(out num, out vector);
+                    Quaternion rotation = Quaternion.FromToRotation(__instance.skater.skaterRigidbody.up, landingUp);
+                    rotation.ToAngleAxis(out float angle, out Vector3 axis);
                     // Caps the landing rotation to maxDegreesPerSec over the flight time. For
                     // example, with a 90 degree turn, 0.5 s of flight and a 120 deg/s limit, the
                     // turn is reduced to 60 degrees. A time of zero makes the ratio infinite, so
                     // any non-zero turn gets capped to zero.
-                    if (Mathf.Abs(num) / time > __instance.settings.trajectory.maxDegreesPerSec)
+                    if (Mathf.Abs(angle) / time > __instance.settings.trajectory.maxDegreesPerSec)
                     {
-                        rotation = Quaternion.AngleAxis(Mathf.Sign(num) * __instance.settings.trajectory.maxDegreesPerSec * time, vector);
+                        rotation = Quaternion.AngleAxis(Mathf.Sign(angle) * __instance.settings.trajectory.maxDegreesPerSec * time, axis);
                     }
                     __instance.air.LandRotation = rotation * __instance.skater.skaterRigidbody.rotation;
 
@@ -298,7 +296,7 @@ namespace XLMod.Patches
                         }
                         // The catch still happens even when a bail has been flagged. The bail is
                         // handled elsewhere through ForceBail.
-                        __instance.CatchLeft(Main.Settings.CatchSettings.DarkCatch ? XXLController.Instance.CheckDarkCatchUpAngle() : false, Main.Settings.CatchSettings.PrimoCatch ? XXLController.Instance.CheckForPrimoEnter() : false);
+                        __instance.CatchLeft(Main.Settings.CatchSettings.DarkCatch && XXLController.Instance.CheckDarkCatchUpAngle(), Main.Settings.CatchSettings.PrimoCatch && XXLController.Instance.CheckForPrimoEnter());
                         __instance.controllerInput.LSBUsed = true;
                     }
                 }
@@ -423,7 +421,7 @@ namespace XLMod.Patches
                                 ForceBail = true;
                             }
                         }
-                        __instance.CatchRight(Main.Settings.CatchSettings.DarkCatch ? XXLController.Instance.CheckDarkCatchUpAngle() : false, Main.Settings.CatchSettings.PrimoCatch ? XXLController.Instance.CheckForPrimoEnter() : false);
+                        __instance.CatchRight(Main.Settings.CatchSettings.DarkCatch && XXLController.Instance.CheckDarkCatchUpAngle(), Main.Settings.CatchSettings.PrimoCatch && XXLController.Instance.CheckForPrimoEnter());
                         __instance.controllerInput.RSBUsed = true;
                     }
                 }
@@ -438,34 +436,32 @@ namespace XLMod.Patches
             {
                 // Reduces Flip to its sign, -1, 0 or 1, so the animation axis ignores how large
                 // the flip input is.
-                float num = __instance.air.Flip == 0 ? 0 : (__instance.air.Flip > 0 ? 1 : -1);
-                __instance.animation.FlipAxis = num;
-                __instance.animation.FlipAxisTarget = num;
+                float flipSign = __instance.air.Flip == 0 ? 0 : (__instance.air.Flip > 0 ? 1 : -1);
+                __instance.animation.FlipAxis = flipSign;
+                __instance.animation.FlipAxisTarget = flipSign;
                 __instance.animation.Released = true;
                 if (p_popped)
                 {
                     __instance.ik.FeetLerpTarget = 1f;
                 }
-                float num2 = __instance.settings.air.boneMult * __instance.controllerInput.FlipStick.PopToeVel.y;
-                float num3 = __instance.air.ForwardLoad ? -1 : 1;
-                bool flag = false;
-                float num4 = __instance.CalculateFlipSpeed(__instance.controllerInput.FlipStick.PopToeSpeed);
+                float invertInput = __instance.settings.air.boneMult * __instance.controllerInput.FlipStick.PopToeVel.y;
+                float loadSign = __instance.air.ForwardLoad ? -1 : 1;
+                float flipSpeed = __instance.CalculateFlipSpeed(__instance.controllerInput.FlipStick.PopToeSpeed);
                 // Flip speed only rises, never falls, in this step. Once popped, the stick must
                 // also move in the flip's direction. Each rise restarts a 0.3 s window.
-                if ((Mathf.Sign(__instance.controllerInput.FlipStick.ToeAxisVel) == Mathf.Sign(__instance.air.Flip) || !p_popped) && Mathf.Abs(num4) > Mathf.Abs(__instance.air.FlipSpeed))
+                if ((Mathf.Sign(__instance.controllerInput.FlipStick.ToeAxisVel) == Mathf.Sign(__instance.air.Flip) || !p_popped) && Mathf.Abs(flipSpeed) > Mathf.Abs(__instance.air.FlipSpeed))
                 {
-                    __instance.air.FlipSpeed = num4;
+                    __instance.air.FlipSpeed = flipSpeed;
                     __instance.air.flipWindow.Restart(0.3f);
                 }
                 // Invert velocity is set when it is zero, or when a larger positive bone input
                 // arrives. The result is clamped to ±MaxInvertVel, and ForwardLoad flips its sign.
-                if (Mathf.Abs(__instance.air.InvertVel) == 0f || ((Mathf.Sign(num2) == Mathf.Sign(1f) && Mathf.Abs(num2) > Mathf.Abs(__instance.air.InvertVel))))
+                if (Mathf.Abs(__instance.air.InvertVel) == 0f || ((Mathf.Sign(invertInput) == Mathf.Sign(1f) && Mathf.Abs(invertInput) > Mathf.Abs(__instance.air.InvertVel))))
                 {
-                    __instance.air.InvertVel = Mathf.Clamp(num3 * num2, -Main.Settings.FlipSettings.MaxInvertVel, Main.Settings.FlipSettings.MaxInvertVel);
+                    __instance.air.InvertVel = Mathf.Clamp(loadSign * invertInput, -Main.Settings.FlipSettings.MaxInvertVel, Main.Settings.FlipSettings.MaxInvertVel);
                 }
-                // Without a pop, everything resets once the 0.3 s window runs out. flag is always
-                // false here.
-                if (!flag && !p_popped && __instance.air.flipWindow.Ended)
+                // Without a pop, everything resets once the 0.3 s window runs out.
+                if (!p_popped && __instance.air.flipWindow.Ended)
                 {
                     __instance.air.FlipSpeed = 0f;
                     __instance.air.InvertVel = 0f;
@@ -490,13 +486,13 @@ namespace XLMod.Patches
                 // adds 7.5 degrees, and the secondary axis adds up to MaxManualAngle. The total is
                 // added to a 15 degree base tilt.
                 float manualAngle = (Mathf.Abs(p_manualAxis) - 0.5f) * 15f + p_secondaryAxis * Main.Settings.ManualSettings.MaxManualAngle;
-                Vector3 vector = Vector3.ProjectOnPlane(__instance.board.forward, __instance.board.LerpedGroundNormal);
-                Vector3 vector2 = Vector3.Cross(vector, __instance.board.LerpedGroundNormal);
+                Vector3 groundForward = Vector3.ProjectOnPlane(__instance.board.forward, __instance.board.LerpedGroundNormal);
+                Vector3 tiltAxis = Vector3.Cross(groundForward, __instance.board.LerpedGroundNormal);
                 // All three vectors turn by the same angle around the board's sideways axis.
                 // p_manual picks the direction, so nose and tail manuals tilt opposite ways.
-                Vector3 upwards = Quaternion.AngleAxis(15f + manualAngle, p_manual ? vector2 : (-vector2)) * __instance.board.LerpedGroundNormal;
-                Vector3 forward = Quaternion.AngleAxis(15f + manualAngle, p_manual ? vector2 : (-vector2)) * (vector);
-                Vector3 forward2 = Quaternion.AngleAxis(15f + manualAngle, p_manual ? vector2 : (-vector2)) * (-vector);
+                Vector3 upwards = Quaternion.AngleAxis(15f + manualAngle, p_manual ? tiltAxis : (-tiltAxis)) * __instance.board.LerpedGroundNormal;
+                Vector3 forward = Quaternion.AngleAxis(15f + manualAngle, p_manual ? tiltAxis : (-tiltAxis)) * (groundForward);
+                Vector3 backward = Quaternion.AngleAxis(15f + manualAngle, p_manual ? tiltAxis : (-tiltAxis)) * (-groundForward);
 
                 CheckForManualBraking(__instance, manualAngle);
 
@@ -504,7 +500,7 @@ namespace XLMod.Patches
                 // correct end.
                 if (__instance.board.IsBackwards)
                 {
-                    __result = Quaternion.LookRotation(forward2, upwards);
+                    __result = Quaternion.LookRotation(backward, upwards);
                     return false;
                 }
                 else
@@ -549,16 +545,16 @@ namespace XLMod.Patches
         {
             static bool Prefix(PlayerData __instance, ref float lerpSpeed)
             {
-                float num = Mathf.Abs(Vector3.Dot(Vector3.ProjectOnPlane(__instance.board.boardRigidbody.forward, __instance.skater.skaterRigidbody.up), __instance.grind.splineDirection));
+                float alignment = Mathf.Abs(Vector3.Dot(Vector3.ProjectOnPlane(__instance.board.boardRigidbody.forward, __instance.skater.skaterRigidbody.up), __instance.grind.splineDirection));
                 // A blunt is two wheels down with the board nearly crosswise to the rail. For
                 // example, a dot product of 0.4 is about 66 degrees off the spline.
-                __instance.grind.Blunt = (__instance.board.TwoWheelsDown && num < 0.4f);
+                __instance.grind.Blunt = (__instance.board.TwoWheelsDown && alignment < 0.4f);
                 // Blunts use a fixed 21 degree limit. All other grinds use the setting.
-                float num2 = __instance.grind.Blunt ? 21f : Main.Settings.GrindSettings.MaxAngle;
+                float maxAngle = __instance.grind.Blunt ? 21f : Main.Settings.GrindSettings.MaxAngle;
 
                 // The two sticks add together for vertical tilt and subtract from each other for
                 // pivot. Both values ease toward their targets at the game's grind speeds.
-                __instance.grind.VerticalLerp = Mathf.Lerp(__instance.grind.VerticalLerp, (__instance.controllerInput.RightStick.ForwardDir + __instance.controllerInput.LeftStick.ForwardDir) * num2, __instance.deltaTime * __instance.settings.grind.verticalSpeed);
+                __instance.grind.VerticalLerp = Mathf.Lerp(__instance.grind.VerticalLerp, (__instance.controllerInput.RightStick.ForwardDir + __instance.controllerInput.LeftStick.ForwardDir) * maxAngle, __instance.deltaTime * __instance.settings.grind.verticalSpeed);
                 __instance.grind.HorizontalLerp = Mathf.Lerp(__instance.grind.HorizontalLerp, (__instance.controllerInput.LeftStick.ToeAxis - __instance.controllerInput.RightStick.ToeAxis) * Main.Settings.GrindSettings.PivotTorqueForce, __instance.deltaTime * __instance.settings.grind.horizontalSpeed);
                 __instance.GrindRotateBoard(__instance.grind.HorizontalLerp, __instance.grind.VerticalLerp);
                 // The board rotation is only eased toward the target here. The game's own code
@@ -573,29 +569,29 @@ namespace XLMod.Patches
         {
             static bool Prefix(PlayerData __instance)
             {
-                float num = 15f;
-                float num4 = 0;
+                float fullKickPopVel = 15f;
+                float kickRatio = 0;
                 // During Pop the ratio is limited to PopKickLeft..PopKickRight. Outside Pop it is
                 // limited to ±0.7.
                 if (__instance.currentState == PlayerStateEnum.Pop)
                 {
-                    num4 = Mathf.Clamp(Mathf.Abs(__instance.air.PopVel) / num, Main.Settings.FlipSettings.PopKickLeft, Main.Settings.FlipSettings.PopKickRight);
+                    kickRatio = Mathf.Clamp(Mathf.Abs(__instance.air.PopVel) / fullKickPopVel, Main.Settings.FlipSettings.PopKickLeft, Main.Settings.FlipSettings.PopKickRight);
                 }
                 else
                 {
-                    num4 = Mathf.Clamp(Mathf.Abs(__instance.air.PopVel) / num, -0.7f, 0.7f);
+                    kickRatio = Mathf.Clamp(Mathf.Abs(__instance.air.PopVel) / fullKickPopVel, -0.7f, 0.7f);
                 }
-                float num5 = 1.1f;
+                float kickBudget = 1.1f;
                 if (__instance.air.WasGrindingOnPop)
                 {
                     // A pop from a grind gets half the kick budget.
-                    num5 *= 0.5f;
+                    kickBudget *= 0.5f;
                 }
                 // Kicks only what is still owed this pop. For example, a 1.1 budget with a ratio
                 // of 0.5 totals 0.55. If 0.3 has already been kicked, 0.25 is applied now.
-                float num6 = num5 - num5 * num4 - __instance.air.KickAddSoFar;
-                __instance.air.KickAddSoFar += num6;
-                __instance.DoKick(num6);
+                float kick = kickBudget - kickBudget * kickRatio - __instance.air.KickAddSoFar;
+                __instance.air.KickAddSoFar += kick;
+                __instance.DoKick(kick);
                 return false;
             }
         }
@@ -605,31 +601,31 @@ namespace XLMod.Patches
         {
             static bool Prefix(PlayerData __instance, ref bool p_lockHorizontal, ref bool p_popping)
             {
-                float b = 10f;
+                float lerpSpeed = 10f;
                 // A catch angle of exactly 180 marks a dark catch. It is set literally in
                 // SetCatchForwardRotation, so an exact comparison holds.
-                bool flag = __instance.board.CatchZAngle == 180f;
+                bool isDarkCatch = __instance.board.CatchZAngle == 180f;
                 Vector3 offset;
                 if (!__instance.IsOnGroundState())
                 {
                     // In the air, a weight of 1000000 makes the lerp snap to a zero offset at
                     // once, because Vector3.Lerp clamps t to 1.
-                    b = 1000000f;
+                    lerpSpeed = 1000000f;
                     offset = Vector3.zero;
                 }
                 else
                 {
                     // The left foot is the pop foot when the right stick is not. The pop offset is
                     // dropped for dark catches.
-                    offset = __instance.AdjustFootOffset(__instance.controllerInput.LeftStick.ToeAxis, __instance.controllerInput.LeftStick.ForwardDir, !__instance.controllerInput.IsRightStickPopFoot, p_lockHorizontal, p_popping && !flag, __instance.ik.LeftFootOffset);
+                    offset = __instance.AdjustFootOffset(__instance.controllerInput.LeftStick.ToeAxis, __instance.controllerInput.LeftStick.ForwardDir, !__instance.controllerInput.IsRightStickPopFoot, p_lockHorizontal, p_popping && !isDarkCatch, __instance.ik.LeftFootOffset);
                 }
-                if (flag)
+                if (isDarkCatch)
                 {
                     // The dark catch offset is applied after the ground or air choice, so it also
                     // applies while airborne.
                     offset = XXLController.Instance.ApplyDarkCatchOffset(__instance, offset, __instance.ik.rigidbody.InverseTransformPointNoScale(__instance.ik.ikAnimLeftFootTarget.position), __instance.ik.LeftCatchPosition);
                 }
-                __instance.ik.LeftFootOffset = Vector3.Lerp(__instance.ik.LeftFootOffset, offset, __instance.deltaTime * b);
+                __instance.ik.LeftFootOffset = Vector3.Lerp(__instance.ik.LeftFootOffset, offset, __instance.deltaTime * lerpSpeed);
                 return false;
             }
         }
@@ -640,23 +636,23 @@ namespace XLMod.Patches
             // Mirrors the left-foot version for the right foot.
             static bool Prefix(PlayerData __instance, ref bool p_lockHorizontal, ref bool p_popping)
             {
-                float b = 10f;
-                bool flag = __instance.board.CatchZAngle == 180f;
+                float lerpSpeed = 10f;
+                bool isDarkCatch = __instance.board.CatchZAngle == 180f;
                 Vector3 offset;
                 if (!__instance.IsOnGroundState())
                 {
-                    b = 1000000f;
+                    lerpSpeed = 1000000f;
                     offset = Vector3.zero;
                 }
                 else
                 {
-                    offset = __instance.AdjustFootOffset(__instance.controllerInput.RightStick.ToeAxis, __instance.controllerInput.RightStick.ForwardDir, __instance.controllerInput.IsRightStickPopFoot, p_lockHorizontal, p_popping && !flag, __instance.ik.RightFootOffset);
+                    offset = __instance.AdjustFootOffset(__instance.controllerInput.RightStick.ToeAxis, __instance.controllerInput.RightStick.ForwardDir, __instance.controllerInput.IsRightStickPopFoot, p_lockHorizontal, p_popping && !isDarkCatch, __instance.ik.RightFootOffset);
                 }
-                if (flag)
+                if (isDarkCatch)
                 {
                     offset = XXLController.Instance.ApplyDarkCatchOffset(__instance, offset, __instance.ik.rigidbody.InverseTransformPointNoScale(__instance.ik.ikAnimRightFootTarget.position), __instance.ik.RightCatchPosition);
                 }
-                __instance.ik.RightFootOffset = Vector3.Lerp(__instance.ik.RightFootOffset, offset, __instance.deltaTime * b);
+                __instance.ik.RightFootOffset = Vector3.Lerp(__instance.ik.RightFootOffset, offset, __instance.deltaTime * lerpSpeed);
                 return false;
             }
         }
@@ -668,60 +664,60 @@ namespace XLMod.Patches
             {
                 // Pop direction is halfway between the board's up and the skater's up. Its length
                 // is the pop force.
-                Vector3 vector = Vector3.Slerp(__instance.BoardControlRotation.Up(), __instance.skater.skaterRigidbody.up, 0.5f).normalized * __instance.air.PopForce;
-                Vector3 vector2 = Vector3.ProjectOnPlane(__instance.skater.skaterRigidbody.velocity, Vector3.up);
+                Vector3 popForce = Vector3.Slerp(__instance.BoardControlRotation.Up(), __instance.skater.skaterRigidbody.up, 0.5f).normalized * __instance.air.PopForce;
+                Vector3 flatVelocity = Vector3.ProjectOnPlane(__instance.skater.skaterRigidbody.velocity, Vector3.up);
                 // Splits the flat velocity into a part along the board's last grounded plane and a
                 // part off that plane.
-                Vector3 vector3 = Vector3.ProjectOnPlane(vector2, __instance.board.LastBoardUpWhenAllDown);
-                Vector3 vector4 = Vector3.ProjectOnPlane(vector2, vector3);
-                Vector3 normalized = Vector3.ProjectOnPlane(__instance.board.LastBoardUpWhenAllDown, Vector3.up).normalized;
+                Vector3 velocityOnPlane = Vector3.ProjectOnPlane(flatVelocity, __instance.board.LastBoardUpWhenAllDown);
+                Vector3 velocityOffPlane = Vector3.ProjectOnPlane(flatVelocity, velocityOnPlane);
+                Vector3 boardLean = Vector3.ProjectOnPlane(__instance.board.LastBoardUpWhenAllDown, Vector3.up).normalized;
                 // The off-plane part is cut to a quarter when it heads the way the board leans.
-                if (Vector3.Dot(normalized, vector4) > 0f)
+                if (Vector3.Dot(boardLean, velocityOffPlane) > 0f)
                 {
-                    vector4 *= 0.25f;
+                    velocityOffPlane *= 0.25f;
                 }
-                float d = Vector3.Dot(__instance.board.LastBoardUpWhenAllDown, Vector3.up);
+                float uprightness = Vector3.Dot(__instance.board.LastBoardUpWhenAllDown, Vector3.up);
                 // The off-plane part is scaled further by how upright the board was. Flat ground
                 // gives a factor of 1, and a 60 degree bank gives 0.5.
-                vector4 = d * vector4;
+                velocityOffPlane = uprightness * velocityOffPlane;
                 // Only rebuilds the velocity while moving upward. Vertical speed is kept, and the
                 // flat part becomes the adjusted split.
                 if (__instance.skater.skaterRigidbody.velocity.y > 0f)
                 {
-                    __instance.skater.skaterRigidbody.velocity = new Vector3(0f, __instance.skater.skaterRigidbody.velocity.y, 0f) + vector3 + vector4;
+                    __instance.skater.skaterRigidbody.velocity = new Vector3(0f, __instance.skater.skaterRigidbody.velocity.y, 0f) + velocityOnPlane + velocityOffPlane;
                 }
-                Vector3 a = Vector3.ProjectOnPlane(vector, Vector3.up);
-                Vector3 vector5 = Vector3.ProjectOnPlane(a, __instance.board.LastBoardUpWhenAllDown);
+                Vector3 flatPopForce = Vector3.ProjectOnPlane(popForce, Vector3.up);
+                Vector3 popOnPlane = Vector3.ProjectOnPlane(flatPopForce, __instance.board.LastBoardUpWhenAllDown);
                 // The flat part of the pop force gets the same split, quarter cut and upright
                 // scaling as the velocity above.
-                Vector3 vector6 = Vector3.ProjectOnPlane(a, vector5);
-                if (Vector3.Dot(normalized, vector6) > 0f)
+                Vector3 popOffPlane = Vector3.ProjectOnPlane(flatPopForce, popOnPlane);
+                if (Vector3.Dot(boardLean, popOffPlane) > 0f)
                 {
-                    vector6 *= 0.25f;
+                    popOffPlane *= 0.25f;
                 }
-                vector6 = d * vector6;
-                if (vector.y > 0f)
+                popOffPlane = uprightness * popOffPlane;
+                if (popForce.y > 0f)
                 {
-                    vector = new Vector3(0f, vector.y, 0f) + vector5 + vector6;
+                    popForce = new Vector3(0f, popForce.y, 0f) + popOnPlane + popOffPlane;
                 }
                 // The landing prediction runs before any force is applied, so it sees the pop
-                // vector alone.
-                Vector3 vector7 = __instance.PredictLanding(vector);
+                // force alone.
+                Vector3 landingCorrection = __instance.PredictLanding(popForce);
                 if(Main.Settings.SetupSettings.AdvancedPop)
                 {
                     Vector3 right = Vector3.ProjectOnPlane(__instance.skater.skaterRigidbody.right, __instance.skater.skaterRigidbody.up);
                     Vector3 forward = Vector3.ProjectOnPlane(__instance.skater.skaterRigidbody.forward, __instance.skater.skaterRigidbody.up);
-                    float value1 = 0;
-                    float value2 = 0;
+                    float sidePop = 0;
+                    float forwardPop = 0;
                     // RT is checked after LT, so when both triggers are held the side pop goes
                     // right.
                     if (__instance.controllerInput.LT.value > 0.2f)
                     {
-                        value1 = -1;
+                        sidePop = -1;
                     }
                     if (__instance.controllerInput.RT.value > 0.2f)
                     {
-                        value1 = 1;
+                        sidePop = 1;
                     }
                     // Riding switch flips the forward and right axes, so the triggers and stick
                     // keep pushing the same way relative to the rider.
@@ -734,15 +730,15 @@ namespace XLMod.Patches
                     // forward, past 0.9.
                     if(__instance.controllerInput.FlipStick.ForwardDir > 0.9f)
                     {
-                        value2 = 1;
+                        forwardPop = 1;
                     }
-                    __instance.skater.skaterRigidbody.AddForce(vector + right * (value1 * Main.Settings.SetupSettings.SidePopForce) + forward * (value2 * Main.Settings.SetupSettings.ForwardPopForce), ForceMode.Impulse);
+                    __instance.skater.skaterRigidbody.AddForce(popForce + right * (sidePop * Main.Settings.SetupSettings.SidePopForce) + forward * (forwardPop * Main.Settings.SetupSettings.ForwardPopForce), ForceMode.Impulse);
                 }
                 else
                 {
-                    __instance.skater.skaterRigidbody.AddForce(vector, ForceMode.Impulse);
+                    __instance.skater.skaterRigidbody.AddForce(popForce, ForceMode.Impulse);
                 }
-                __instance.skater.skaterRigidbody.AddForce(vector7, ForceMode.Impulse);
+                __instance.skater.skaterRigidbody.AddForce(landingCorrection, ForceMode.Impulse);
                 __instance.sound.PlayPopSound(__instance.air.PopVel);
                 return false;
             }
@@ -783,11 +779,11 @@ namespace XLMod.Patches
                 __instance.board.boardRigidbody.rotation = __instance.air.BufferedRotation * Quaternion.Euler(0f, 0f, __instance.air.BufferedFlip * (Main.Settings.FlipSettings.AlternativeFlipScoopSpeedMult ? 100.0f * Main.Settings.FlipSettings.FlipSpeedAlt * __instance.deltaTime : Main.Settings.FlipSettings.FlipSpeed));
                 if (doPop)
                 {
-                    float num = Mathf.Clamp(__instance.air.ForwardSpeed * 500f * __instance.deltaTime, -5f, 5f);
+                    float pitch = Mathf.Clamp(__instance.air.ForwardSpeed * 500f * __instance.deltaTime, -5f, 5f);
                     // Lift grows with pitch through atan of the pitch converted to radians. For
                     // example, 5 degrees gives about 0.087 times popBoardVelAdd.
-                    float num2 = __instance.settings.air.popBoardVelAdd * Mathf.Abs(Mathf.Atan(0.017453292f * num));
-                    __instance.board.boardRigidbody.AddForce(__instance.skater.skaterRigidbody.up * num2, ForceMode.VelocityChange);
+                    float lift = __instance.settings.air.popBoardVelAdd * Mathf.Abs(Mathf.Atan(Mathf.Deg2Rad * pitch));
+                    __instance.board.boardRigidbody.AddForce(__instance.skater.skaterRigidbody.up * lift, ForceMode.VelocityChange);
                 }
                 return false;
             }
@@ -818,29 +814,27 @@ namespace XLMod.Patches
                 // its right axis is negated so the catch keeps the board's top side up.
                 Vector3 axis = Mathf.Abs(Vector3.SignedAngle(Vector3.ProjectOnPlane(__instance.board.boardRigidbody.up, __instance.skater.skaterRigidbody.forward), __instance.skater.skaterRigidbody.up, __instance.skater.skaterRigidbody.forward)) > 90
                     ? -__instance.board.boardRigidbody.right : __instance.board.boardRigidbody.right;
-                Vector3 vector = Vector3.Cross(__instance.board.boardRigidbody.forward, Vector3.ProjectOnPlane(axis, __instance.skater.skaterRigidbody.up));
-                vector = Vector3.ProjectOnPlane(vector, __instance.skater.skaterRigidbody.right);
+                Vector3 catchUp = Vector3.Cross(__instance.board.boardRigidbody.forward, Vector3.ProjectOnPlane(axis, __instance.skater.skaterRigidbody.up));
+                catchUp = Vector3.ProjectOnPlane(catchUp, __instance.skater.skaterRigidbody.right);
                 // Catch normals more than 30 degrees off vertical are pulled onto a plane tilted
                 // 60 degrees front or back, which limits how steep a catch may be.
-                if (Vector3.Angle(vector, __instance.skater.skaterRigidbody.up) > 30f)
+                if (Vector3.Angle(catchUp, __instance.skater.skaterRigidbody.up) > 30f)
                 {
-                    if (Vector3.Angle(vector, __instance.skater.skaterRigidbody.forward) < 90f)
+                    if (Vector3.Angle(catchUp, __instance.skater.skaterRigidbody.forward) < 90f)
                     {
                         Vector3 forwardAngleAxis = Quaternion.AngleAxis(-60f, __instance.skater.skaterRigidbody.right) * __instance.skater.skaterRigidbody.up;
-                        vector = Vector3.ProjectOnPlane(vector, forwardAngleAxis);
+                        catchUp = Vector3.ProjectOnPlane(catchUp, forwardAngleAxis);
                     }
                     else
                     {
                         Vector3 backAngleAxis = Quaternion.AngleAxis(60f, __instance.skater.skaterRigidbody.right) * __instance.skater.skaterRigidbody.up;
-                        vector = Vector3.ProjectOnPlane(vector, backAngleAxis);
+                        catchUp = Vector3.ProjectOnPlane(catchUp, backAngleAxis);
                     }
                 }
-                Vector3 forward = Vector3.ProjectOnPlane(__instance.board.boardRigidbody.forward, vector);
-                Vector3 forward2 = Vector3.ProjectOnPlane(Vector3.ProjectOnPlane(forward, __instance.skater.skaterRigidbody.right), vector);
-                Quaternion boardCatchRotation = Quaternion.LookRotation(forward, vector);
-                Quaternion boardCatchForwardRotation = Quaternion.LookRotation(forward2, vector);
-                __instance.BoardCatchRotation = boardCatchRotation;
-                __instance.BoardCatchForwardRotation = boardCatchForwardRotation;
+                Vector3 forward = Vector3.ProjectOnPlane(__instance.board.boardRigidbody.forward, catchUp);
+                Vector3 catchForward = Vector3.ProjectOnPlane(Vector3.ProjectOnPlane(forward, __instance.skater.skaterRigidbody.right), catchUp);
+                __instance.BoardCatchRotation = Quaternion.LookRotation(forward, catchUp);
+                __instance.BoardCatchForwardRotation = Quaternion.LookRotation(catchForward, catchUp);
                 // Dark catch wins over primo. If primo is allowed but neither side qualifies,
                 // CatchZAngle keeps its previous value.
                 if (allowDarkCatch)
@@ -907,7 +901,7 @@ namespace XLMod.Patches
                 __instance.LeaveFlipMode();
                 // The catch rotation is set before IsBackwards is updated, so a dark or primo
                 // angle is in place when the grab points are mirrored.
-                __instance.SetCatchForwardRotation(Main.Settings.CatchSettings.DarkCatch ? XXLController.Instance.CheckDarkCatchUpAngle() : false, Main.Settings.CatchSettings.PrimoCatch ? XXLController.Instance.CheckForPrimoEnter() : false, true);
+                __instance.SetCatchForwardRotation(Main.Settings.CatchSettings.DarkCatch && XXLController.Instance.CheckDarkCatchUpAngle(), Main.Settings.CatchSettings.PrimoCatch && XXLController.Instance.CheckForPrimoEnter(), true);
                 bool isBackwards = __instance.board.IsBackwards;
                 __instance.board.IsBackwards = __instance.GetBoardBackwards();
                 // If the board flipped end for end during a grab, the grab points and blends are
@@ -1017,16 +1011,16 @@ namespace XLMod.Patches
 
                     // Hand IK weights ease toward 1 while that hand grabs and toward 0 otherwise,
                     // at their own speeds.
-                    float num = ((__instance.grab.Hand & GrabHand.Left) == GrabHand.Left) ? 1f : 0f;
-                    __instance.ik.LeftHandWeight = Mathf.MoveTowards(__instance.ik.LeftHandWeight, num, __instance.deltaTime * __instance.ik.LeftHandWeightSpeed);
-                    float num2 = ((__instance.grab.Hand & GrabHand.Right) == GrabHand.Right) ? 1f : 0f;
-                    __instance.ik.RightHandWeight = Mathf.MoveTowards(__instance.ik.RightHandWeight, num2, __instance.deltaTime * __instance.ik.RightHandWeightSpeed);
-                    // Blend factor b rises from 0 to 1 as the higher weight goes from 0.8 to 1.
+                    float leftTarget = ((__instance.grab.Hand & GrabHand.Left) == GrabHand.Left) ? 1f : 0f;
+                    __instance.ik.LeftHandWeight = Mathf.MoveTowards(__instance.ik.LeftHandWeight, leftTarget, __instance.deltaTime * __instance.ik.LeftHandWeightSpeed);
+                    float rightTarget = ((__instance.grab.Hand & GrabHand.Right) == GrabHand.Right) ? 1f : 0f;
+                    __instance.ik.RightHandWeight = Mathf.MoveTowards(__instance.ik.RightHandWeight, rightTarget, __instance.deltaTime * __instance.ik.RightHandWeightSpeed);
+                    // offsetBlend rises from 0 to 1 as the higher weight goes from 0.8 to 1.
                     // For example, a weight of 0.9 gives 0.5.
-                    float b = Mathf.Clamp01((Mathf.Max(__instance.ik.LeftHandWeight, __instance.ik.RightHandWeight) - 0.8f) / 0.2f);
+                    float offsetBlend = Mathf.Clamp01((Mathf.Max(__instance.ik.LeftHandWeight, __instance.ik.RightHandWeight) - 0.8f) / 0.2f);
                     // The offset rotation is reset whenever a foot is on the board, the blend is
                     // complete, or the hands are fully released.
-                    if (__instance.skater.AnyFootOnBoard || (b > 0.999f || (b < 1E-06f && __instance.grab.Hand == GrabHand.None)))
+                    if (__instance.skater.AnyFootOnBoard || (offsetBlend > 0.999f || (offsetBlend < 1E-06f && __instance.grab.Hand == GrabHand.None)))
                     {
                         __instance.ik.HandIKOffsetRotation = Quaternion.identity;
                     }
@@ -1034,8 +1028,8 @@ namespace XLMod.Patches
                     {
                         // A released board uses the predicted rotation. Otherwise the animated
                         // rotation is used, turned 180 degrees when the board is backwards.
-                        Quaternion a = __instance.animation.Released ? __instance.GetBoardRotationPrediction() : (__instance.ik.animBoardRotation * Quaternion.Euler(0f, __instance.board.IsBackwards ? 180f : 0f, 0f));
-                        __instance.ik.HandIKOffsetRotation = Quaternion.Slerp(__instance.board.boardRigidbody.InverseTransformRotation(a), Quaternion.identity, b);
+                        Quaternion boardRotation = __instance.animation.Released ? __instance.GetBoardRotationPrediction() : (__instance.ik.animBoardRotation * Quaternion.Euler(0f, __instance.board.IsBackwards ? 180f : 0f, 0f));
+                        __instance.ik.HandIKOffsetRotation = Quaternion.Slerp(__instance.board.boardRigidbody.InverseTransformRotation(boardRotation), Quaternion.identity, offsetBlend);
                     }
                     if (__instance.ik.LeftHandWeight > 0.001f)
                     {
