@@ -17,9 +17,7 @@ namespace XLMod.CustomGameplayStates
         {
             get
             {
-                // No named member exists for this state, so the raw value 10 is cast; it must not
-                // clash with any other state's enum value.
-                return (PlayerStateEnum)10;
+                return PlayerStateEnum.Primo;
             }
         }
 
@@ -215,9 +213,7 @@ namespace XLMod.CustomGameplayStates
             // The board's up vector, projected across its own forward axis, compared to the
             // skater's up vector: 0 degrees means flat, about 90 means on its side, 180 means
             // upside down. It reads the global main player, not base.player.
-            float boardBackwardsAngle = Vector3.Angle(Vector3.ProjectOnPlane(PlayerController.Main.gameplay.playerData.board.boardRigidbody.up, PlayerController.Main.gameplay.playerData.board.boardRigidbody.forward), PlayerController.Main.gameplay.playerData.skater.skaterRigidbody.up);
-
-            return boardBackwardsAngle;
+            return Vector3.Angle(Vector3.ProjectOnPlane(PlayerController.Main.gameplay.playerData.board.boardRigidbody.up, PlayerController.Main.gameplay.playerData.board.boardRigidbody.forward), PlayerController.Main.gameplay.playerData.skater.skaterRigidbody.up);
         }
 
         public void BeginPop()

@@ -50,45 +50,45 @@ namespace XLMod.Patches
 
                 // This is the direction to push away from the rail, toward the side being fallen
                 // to.
-                Vector3 vector = right ? flatSplinePerp : -flatSplinePerp;
+                Vector3 pushDir = right ? flatSplinePerp : -flatSplinePerp;
                 bool useTrucks = false;
-                Vector3 vector2 = __instance.player.board.backTruckRigidbody.position - __instance.player.board.boardRigidbody.position;
-                Vector3 vector3 = __instance.player.board.frontTruckRigidbody.position - __instance.player.board.boardRigidbody.position;
-                Vector3 vector4 = __instance.player.board.backTruckRigidbody.position - __instance.player.grind.splinePos;
-                Vector3 vector5 = __instance.player.board.frontTruckRigidbody.position - __instance.player.grind.splinePos;
-                Vector3 vector6 = __instance.player.board.boardRigidbody.position - __instance.player.grind.splinePos;
+                Vector3 backTruckOffset = __instance.player.board.backTruckRigidbody.position - __instance.player.board.boardRigidbody.position;
+                Vector3 frontTruckOffset = __instance.player.board.frontTruckRigidbody.position - __instance.player.board.boardRigidbody.position;
+                Vector3 backTruckToSpline = __instance.player.board.backTruckRigidbody.position - __instance.player.grind.splinePos;
+                Vector3 frontTruckToSpline = __instance.player.board.frontTruckRigidbody.position - __instance.player.grind.splinePos;
+                Vector3 boardToSpline = __instance.player.board.boardRigidbody.position - __instance.player.grind.splinePos;
 
                 // Uses the truck that is farther from the spline. It counts as hanging off the
                 // rail when it is on the board's side, opposite the push, and nearly level (up
                 // component < 0.04).
-                if (vector4.sqrMagnitude > vector5.sqrMagnitude)
+                if (backTruckToSpline.sqrMagnitude > frontTruckToSpline.sqrMagnitude)
                 {
-                    if (Vector3.Dot(vector4, vector6) > 0f && Vector3.Dot(vector4, vector) < 0f && Vector3.Dot(vector2, Vector3.up) < 0.04f)
+                    if (Vector3.Dot(backTruckToSpline, boardToSpline) > 0f && Vector3.Dot(backTruckToSpline, pushDir) < 0f && Vector3.Dot(backTruckOffset, Vector3.up) < 0.04f)
                     {
                         useTrucks = true;
                     }
                 }
-                else if (Vector3.Dot(vector5, vector6) > 0f && Vector3.Dot(vector5, vector) < 0f && Vector3.Dot(vector3, Vector3.up) < 0.04f)
+                else if (Vector3.Dot(frontTruckToSpline, boardToSpline) > 0f && Vector3.Dot(frontTruckToSpline, pushDir) < 0f && Vector3.Dot(frontTruckOffset, Vector3.up) < 0.04f)
                 {
                     useTrucks = true;
                 }
 
                 // The upward factor is 1.8 when a truck hangs over the rail and 1.25 otherwise.
-                float num = useTrucks ? 1.8f : 1.25f;
+                float upFactor = useTrucks ? 1.8f : 1.25f;
 
                 //Check our predicted landing point.
-                Vector3 vector7 = __instance.player.skater.skaterRigidbody.velocity + __instance.player.skater.skaterRigidbody.up * num + vector * 1.2f;
-                Vector3 predictedLanding = __instance.player.PredictLanding(vector7);
+                Vector3 bumpVelocity = __instance.player.skater.skaterRigidbody.velocity + __instance.player.skater.skaterRigidbody.up * upFactor + pushDir * 1.2f;
+                Vector3 predictedLanding = __instance.player.PredictLanding(bumpVelocity);
 
                 // If the predicted ground is no more than 0.2 below the rail, the upward factor
                 // becomes 2. The earlier prediction still used the original factor.
                 if (__instance.player.air.TrajectoryGroundPoint.y >= __instance.player.grind.splinePos.y - 0.2f)
                 {
-                    num = 2;
+                    upFactor = 2;
                 }
 
                 //Bump gets set to our prediction here.
-                Vector3 bump = __instance.player.skater.skaterRigidbody.up * num * Main.Settings.GrindSettings.GrindBumpOutUpForce + vector * 1.2f * Main.Settings.GrindSettings.GrindBumpOutSideForce + predictedLanding;
+                Vector3 bump = __instance.player.skater.skaterRigidbody.up * upFactor * Main.Settings.GrindSettings.GrindBumpOutUpForce + pushDir * 1.2f * Main.Settings.GrindSettings.GrindBumpOutSideForce + predictedLanding;
 
                 // The same impulse is applied to both the skater and the COM bodies, so they stay
                 // together.
@@ -111,15 +111,14 @@ namespace XLMod.Patches
                 }
                 else
                 {
-                    bool right2 = Vector3.Dot(__instance.player.board.forward, flatSplinePerp) > 0f;
+                    bool boardFacesSplineRight = Vector3.Dot(__instance.player.board.forward, flatSplinePerp) > 0f;
                     // The pop foot depends on the stick-foot setting, the board's facing relative
                     // to the rail, and the fall side.
-                    bool isPopFoot = !__instance.player.controllerInput.IsRightStickFrontFoot ^ right2 == right;
-                    float num2 = 0f;
+                    bool isPopFoot = !__instance.player.controllerInput.IsRightStickFrontFoot ^ boardFacesSplineRight == right;
 
                     __instance.player.SetPopValues(true, __instance.player.settings.air.shuvMult, __instance.player.settings.air.shuvMult * __instance.player.settings.air.darkSlideBumpOutScoop, isPopFoot, false, true);
                     __instance.player.AnimSetNollie();
-                    __instance.player.air.PopForce = num2;
+                    __instance.player.air.PopForce = 0f;
                     __instance.player.animation.PopStrength = 0f;
                     __instance.player.animation.Grind = false;
                     __instance.player.air.ReferenceBoardRotation();

@@ -107,8 +107,6 @@ namespace XLMod.Patches
             {
                 if (Main.Settings.FlipSettings.LateFlips)
                 {
-                    float num = Vector3.Angle(__instance.player.controllerInput.FlipStick.PopToeVector, Vector2.up);
-
                     // Wheels touching down with no flip after 0.2 s counts as landing straight
                     // from the pop.
                     if (__instance.player.board.AnyWheelDown && __instance.player.air.FlipDetected == false && PopImpact.PopImpactTimer > 0.2f)

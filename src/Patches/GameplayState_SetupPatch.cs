@@ -140,7 +140,7 @@ namespace XLMod.Patches
 		{
 			static bool Prefix(GameplayState_OnBoard __instance)
 			{
-				float num;
+				float targetPopStrength;
 				if (__instance.player.controllerInput.FlipStick.SetupDir < -0.1f)
 				{
 					if (__instance.player.turn.Mode == TurningMode.RegularVert)
@@ -155,7 +155,7 @@ namespace XLMod.Patches
 						}
 						__instance.player.turn.Mode = TurningMode.None;
 					}
-					num = Mathf.Clamp01(1.1f * Mathf.Abs(__instance.player.controllerInput.FlipStick.SetupDir));
+					targetPopStrength = Mathf.Clamp01(1.1f * Mathf.Abs(__instance.player.controllerInput.FlipStick.SetupDir));
 					if (Mathf.Abs(__instance.player.GetWindUp()) > 0.2f)
 					{
 						__instance.player.air.WindUpTimer += __instance.player.deltaTime;
@@ -168,7 +168,7 @@ namespace XLMod.Patches
 						__instance.player.turn.Multiplier = 0.5f;
 						__instance.player.turn.Mode = TurningMode.RegularVert;
 					}
-					num = -Mathf.Clamp01(1.1f * Mathf.Abs(__instance.player.controllerInput.FlipStick.SetupDir));
+					targetPopStrength = -Mathf.Clamp01(1.1f * Mathf.Abs(__instance.player.controllerInput.FlipStick.SetupDir));
 					__instance.player.air.WindUpTimer = 0f;
 				}
 				else
@@ -178,24 +178,24 @@ namespace XLMod.Patches
 						__instance.player.turn.Multiplier = 0.5f;
 						__instance.player.turn.Mode = TurningMode.RegularVert;
 					}
-					num = 0f;
+					targetPopStrength = 0f;
 					__instance.player.air.WindUpTimer = 0f;
 				}
-				if (Mathf.Abs(__instance.player.animation.PopStrength) < Mathf.Abs(num))
+				if (Mathf.Abs(__instance.player.animation.PopStrength) < Mathf.Abs(targetPopStrength))
 				{
-					__instance.player.animation.PopStrength = num;
+					__instance.player.animation.PopStrength = targetPopStrength;
 				}
 				else
 				{
-					__instance.player.animation.PopStrength = Mathf.Lerp(__instance.player.animation.PopStrength, num, __instance.player.deltaTime * 5f);
+					__instance.player.animation.PopStrength = Mathf.Lerp(__instance.player.animation.PopStrength, targetPopStrength, __instance.player.deltaTime * 5f);
 				}
 				__instance.player.animation.SetupBlend = Mathf.Lerp(__instance.player.animation.SetupBlend, __instance.player.animation.PopStrength, __instance.player.deltaTime * 10f);
 				if (__instance.player.air.WindUpTimer > 0.2f)
 				{
 					float windUp = __instance.player.GetWindUp();
 					float prevWindUp = __instance.player.GetPrevWindUp();
-					float num2 = Mathf.Abs(windUp - prevWindUp) / __instance.player.deltaTime;
-					if (Mathf.Abs(windUp) > Mathf.Abs(prevWindUp) && num2 > 10f && !__instance.player.sound.foleyCooldown.Active)
+					float windUpSpeed = Mathf.Abs(windUp - prevWindUp) / __instance.player.deltaTime;
+					if (Mathf.Abs(windUp) > Mathf.Abs(prevWindUp) && windUpSpeed > 10f && !__instance.player.sound.foleyCooldown.Active)
 					{
 						__instance.player.sound.foleyCooldown.Restart(0.3f);
 						__instance.player.sound.PlayMovementFoleySound(0.3f, true);
