@@ -38,7 +38,7 @@ namespace XLMod.Patches
                         if (player.MovementMaster != MovementMaster.Player)
                         {
                             player.MovementMaster = MovementMaster.Player;
-                            player.skater.skaterRigidbody.angularVelocity = new Vector3(0f, 0f, 0f);
+                            player.skater.skaterRigidbody.angularVelocity = Vector3.zero;
                         }
 
                         // Stick x turns around the local Y axis and stick y around the local X
@@ -62,7 +62,7 @@ namespace XLMod.Patches
                         if (player.MovementMaster != MovementMaster.Player)
                         {
                             player.MovementMaster = MovementMaster.Player;
-                            player.skater.skaterRigidbody.angularVelocity = new Vector3(0f, 0f, 0f);
+                            player.skater.skaterRigidbody.angularVelocity = Vector3.zero;
                         }
 
                         if (player.controllerInput.RightStick.value.x != 0f)

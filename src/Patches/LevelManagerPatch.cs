@@ -18,8 +18,8 @@ namespace XLMod.Patches
 				var levelDLLPath = Path.Combine(levelPath, level.name + ".dll");
 				if (Directory.Exists(levelPath) && File.Exists(levelDLLPath))
 				{
-					var myAssembly = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(x => !x.IsDynamic && Path.GetFileName(x.Location) == info.name + ".dll");
-					if (myAssembly == default)
+					var loadedAssembly = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(x => !x.IsDynamic && Path.GetFileName(x.Location) == info.name + ".dll");
+					if (loadedAssembly == default)
 					{
 						Assembly.LoadFile(levelDLLPath);
 					}

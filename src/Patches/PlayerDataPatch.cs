@@ -69,7 +69,7 @@ namespace XLMod.Patches
                 // BS are relative to the skater.
                 GetShuvDirection(decoupledScoopSpeed);
 
-                float roll = GetDecoupledMode(__instance);
+                float roll = GetDecoupledRoll(__instance);
                 // In the alternative mode, deltaTime is folded into the multiplier. For example,
                 // ScoopSpeedAlt 1 at 60 fps gives about 1.67 per frame. In the other mode,
                 // ScoopSpeed is a plain per-frame factor.
@@ -91,7 +91,7 @@ namespace XLMod.Patches
             /// fully, Simple copies it only while scoop input is near zero, and Total never copies
             /// it.
             /// </summary>
-            static float GetDecoupledMode(PlayerData player)
+            static float GetDecoupledRoll(PlayerData player)
             {
                 float roll = 0;
                 Vector3 localAngularVelocity = player.skater.skaterRigidbody.GetLocalAngularVelocity();
